@@ -896,7 +896,7 @@ namespace SST
                         return null;
                     try
                     {
-                        Color clr = Color.FromName(value.ToString());
+                        Color clr = GetColor(value.ToString());
                         return clr;
                     }
                     catch

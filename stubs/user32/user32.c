@@ -88,24 +88,31 @@ uintptr_t FindWindow(const char *lpClassName, const char *lpWindowName)
     return found;
 }
 
-int SetWindowPos(uintptr_t hWnd, uintptr_t hWndInsertAfter, int X, int Y, int cx, int cy, unsigned int uFlags)
+/* Moves the window to x,y and, when resize is set, sizes it to width x height. */
+static int place(uintptr_t hwnd, int x, int y, int width, int height, int resize)
 {
-    (void)hWndInsertAfter;
     XWindowAttributes attr;
-    Display *dpy = open_window(hWnd, &attr);
+    Display *dpy = open_window(hwnd, &attr);
     if (dpy == NULL)
         return 0;
-    if (uFlags & SWP_NOSIZE)
-        XMoveWindow(dpy, (Window)hWnd, X, Y);
+    if (resize)
+        XMoveResizeWindow(dpy, (Window)hwnd, x, y, width, height);
     else
-        XMoveResizeWindow(dpy, (Window)hWnd, X, Y, cx, cy);
+        XMoveWindow(dpy, (Window)hwnd, x, y);
     return close_display(dpy);
 }
 
+int SetWindowPos(uintptr_t hWnd, uintptr_t hWndInsertAfter, int X, int Y, int cx, int cy, unsigned int uFlags)
+{
+    (void)hWndInsertAfter;
+    return place(hWnd, X, Y, cx, cy, !(uFlags & SWP_NOSIZE));
+}
+
+/* Mono's own runtime has a SetWindowPos too, so MoveWindow calls place() and not SetWindowPos. */
 int MoveWindow(uintptr_t hWnd, int X, int Y, int Width, int Height, int Repaint)
 {
     (void)Repaint;
-    return SetWindowPos(hWnd, 0, X, Y, Width, Height, 0);
+    return place(hWnd, X, Y, Width, Height, 1);
 }
 
 int GetWindowRect(uintptr_t hwnd, RECT *rect)
