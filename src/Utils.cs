@@ -171,7 +171,7 @@ namespace SST
         public static void procStartWatch_EventArrived(object sender, EventArrivedEventArgs e)
         {
             // Check that it's the process we're looking for
-            if (e.NewEvent.Properties["ProcessName"].Value.ToString().IndexOf(cfg.ProcessName.ToLower()) == -1) return;
+            if (e.NewEvent.Properties["ProcessName"].Value.ToString().ToLower().IndexOf(cfg.ProcessName.ToLower()) == -1) return;
 
             procStartWatch.Stop();
             SetScale(cfg.DefaultScale);
@@ -182,7 +182,7 @@ namespace SST
         public static void procStopWatch_EventArrived(object sender, EventArrivedEventArgs e)
         {
             // Check that it's the process we're looking for
-            if (e.NewEvent.Properties["ProcessName"].Value.ToString().IndexOf(cfg.ProcessName.ToLower()) == -1) return;
+            if (e.NewEvent.Properties["ProcessName"].Value.ToString().ToLower().IndexOf(cfg.ProcessName.ToLower()) == -1) return;
             procStopWatch.Stop();
             procStartWatch.Start();
         }
@@ -341,6 +341,9 @@ namespace SST
             dialogbox.Height        = opts.ContainsKey("height")  ? Convert.ToInt32(opts["height"])    :
                 textLabel.Height + 140 + (hasInput ? 40 : 0);                                           // User specific
             dialogbox.ShowDialog();
+            foreach (Control control in dialogbox.Controls)
+                control.Font.Dispose();
+            dialogbox.Dispose();
             return retval;
         }
         public static int GetInt(string stringval, int defvalue = Int32.MinValue)
@@ -689,7 +692,7 @@ namespace SST
                     {"us", "us" },
                     {"is", "is" },
                     {"o", "o" },
-                    {"on", "a" },
+                    {"on", "on" },
                     {"lf", "lf" },
                     {"ia", "is" },
                     {"ww", "was" }
@@ -703,7 +706,7 @@ namespace SST
                     {"us", "i" },
                     {"is", "es" },
                     {"o", "oes" },
-                    {"on", "on" },
+                    {"on", "a" },
                     {"lf", "lves" },
                     {"ia", "are" },
                     {"ww", "were" },
@@ -715,7 +718,7 @@ namespace SST
             int num                 = count > 1 ? 2 : count; // If 1 use 1 else use 2 for plural.  1 == 1 all the time
 
             disp                    = Regex.Replace(disp, "!#", (count.ToString()));     // Replace !# with the value
-            foreach (var kvp in replacements[num])
+            foreach (var kvp in replacements[num].OrderByDescending(r => r.Key.Length))
             {
                 disp                = Regex.Replace(disp, "!" + kvp.Key, kvp.Value);
             }
@@ -824,7 +827,6 @@ namespace SST
                         }
                         break;
                     case ResizeMode.Fill:
-                        bmPhoto           = new Bitmap(targetWidth, targetHeight);
                         newWidth          = (int)(origWidth * ratio);
                         newHeight         = (int)(origHeight * ratio);
                         int xpos          = offsetx == Int32.MaxValue
