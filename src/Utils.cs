@@ -856,25 +856,25 @@ namespace SST
         }
         public static void SetProperty( object obj, string key, string val)
         {
-            var type           = obj.GetType().GetProperty(key);
-            if (type == null)
+            var propinfo       = obj.GetType().GetProperty(key);
+            if (propinfo == null)
                 return;
-            switch(type.PropertyType.Name.ToLower())
+            switch(propinfo.PropertyType.Name.ToLower())
             {
                 case "string":
-                    type.SetValue(obj, val, null);
+                    propinfo.SetValue(obj, val, null);
                     break;
                 case "int32":
                     int ival = 0;
                     int.TryParse(val, out ival);
-                    type.SetValue(obj, ival, null);
+                    propinfo.SetValue(obj, ival, null);
                     break;
                 case "color":
                     Color clr         = Color.FromName(val);
-                    type.SetValue(obj, clr, null);
+                    propinfo.SetValue(obj, clr, null);
                     break;
                 default:
-                    System.Windows.Forms.MessageBox.Show("SetProperty["+key+"] failed; unknown propertytype: " + type.PropertyType.Name.ToLower());
+                    System.Windows.Forms.MessageBox.Show("SetProperty["+key+"] failed; unknown propertytype: " + propinfo.PropertyType.Name.ToLower());
                     break;
             }
         }
