@@ -128,8 +128,8 @@ namespace SST
         }
         public static bool IsSyncTermOpen()
         {
-            Process[] pname = Process.GetProcessesByName(cfg.ProcessName);
-            return pname.Length != 0;
+            Process[] processes = Process.GetProcessesByName(cfg.ProcessName);
+            return processes.Length != 0;
         }
         public static void SetPosition()
         {
@@ -139,10 +139,10 @@ namespace SST
         }
         public static void SetScale(int scale)
         {
-            Process[] pname = Process.GetProcessesByName(cfg.ProcessName);
-            if (pname.Length == 0) return;
+            Process[] processes = Process.GetProcessesByName(cfg.ProcessName);
+            if (processes.Length == 0) return;
             RECT rct = new RECT();
-            foreach (Process process in pname)
+            foreach (Process process in processes)
             {
                 IntPtr processWindow = process.MainWindowHandle;
                 int nWidth = 642 * scale / 100;
@@ -156,9 +156,9 @@ namespace SST
         }
         public static void StorePosition()
         {
-            Process[] pname = Process.GetProcessesByName(cfg.ProcessName);
-            if (pname.Length == 0) return;
-            foreach (Process process in pname)
+            Process[] processes = Process.GetProcessesByName(cfg.ProcessName);
+            if (processes.Length == 0) return;
+            foreach (Process process in processes)
             {
                 IntPtr processWindow = process.MainWindowHandle;            
                 Rectangle rct;
