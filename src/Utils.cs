@@ -780,11 +780,11 @@ namespace SST
                         int newHeight     = (int)(origHeight * ratio);
                         bmPhoto           = new Bitmap(newWidth, newHeight);
                         bmPhoto.SetResolution(72, 72);
-                        using (var grPhotoA = Graphics.FromImage(bmPhoto))
+                        using (var grPhoto = Graphics.FromImage(bmPhoto))
                         {
-                            grPhotoA.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
-                            grPhotoA.Clear(fillColor);
-                            grPhotoA.DrawImage(image, 0, 0, newWidth, newHeight);
+                            grPhoto.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+                            grPhoto.Clear(fillColor);
+                            grPhoto.DrawImage(image, 0, 0, newWidth, newHeight);
                         }
                         break;
                     case ResizeMode.Crop:
@@ -809,21 +809,21 @@ namespace SST
                         // Use the given offsets instead of centering when supplied
                         originX           = offsetx != Int32.MaxValue ? offsetx : originX;
                         originY           = offsety != Int32.MaxValue ? offsety : originY;
-                        using (var grPhotoB = Graphics.FromImage(bmPhoto))
+                        using (var grPhoto = Graphics.FromImage(bmPhoto))
                         {
-                            grPhotoB.InterpolationMode   = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
-                            grPhotoB.Clear(fillColor);
-                            grPhotoB.DrawImage(image, originX, originY, newWidth, newHeight);
+                            grPhoto.InterpolationMode   = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+                            grPhoto.Clear(fillColor);
+                            grPhoto.DrawImage(image, originX, originY, newWidth, newHeight);
                         }
                         break;
                     case ResizeMode.Stretch:
                         bmPhoto           = new Bitmap(targetWidth, targetHeight);
                         bmPhoto.SetResolution(72, 72);
-                        using (var grPhotoC = Graphics.FromImage(bmPhoto))
+                        using (var grPhoto = Graphics.FromImage(bmPhoto))
                         {
-                            grPhotoC.InterpolationMode   = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
-                            grPhotoC.Clear(fillColor);
-                            grPhotoC.DrawImage(image, 0, 0, targetWidth, targetHeight);
+                            grPhoto.InterpolationMode   = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+                            grPhoto.Clear(fillColor);
+                            grPhoto.DrawImage(image, 0, 0, targetWidth, targetHeight);
                         }
                         break;
                     case ResizeMode.Fill:
@@ -837,11 +837,11 @@ namespace SST
                                             : (offsety == Int32.MinValue ? (targetHeight - newHeight) : offsety);
                         bmPhoto           = new Bitmap(targetWidth, targetHeight);
                         bmPhoto.SetResolution(72, 72);
-                        using (var grPhotoD = Graphics.FromImage(bmPhoto))
+                        using (var grPhoto = Graphics.FromImage(bmPhoto))
                         {
-                            grPhotoD.InterpolationMode   = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
-                            grPhotoD.Clear(fillColor);
-                            grPhotoD.DrawImage(image, xpos, ypos, newWidth, newHeight);
+                            grPhoto.InterpolationMode   = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+                            grPhoto.Clear(fillColor);
+                            grPhoto.DrawImage(image, xpos, ypos, newWidth, newHeight);
                         }
                         break;
                     default:break;
