@@ -830,10 +830,10 @@ namespace SST
                         newWidth          = (int)(origWidth * ratio);
                         newHeight         = (int)(origHeight * ratio);
                         int xpos          = offsetx == Int32.MaxValue
-                                            ? (newWidth < targetWidth? (int)((targetWidth - newWidth) / 2) : 0)
+                                            ? (newWidth < targetWidth? (targetWidth - newWidth) / 2 : 0)
                                             : (offsetx == Int32.MinValue ? (targetWidth - newWidth) : offsetx);
                         int ypos          = offsety == Int32.MaxValue
-                                            ? (newHeight < targetHeight ? (int)((targetHeight - newHeight) / 2) : 0)
+                                            ? (newHeight < targetHeight ? (targetHeight - newHeight) / 2 : 0)
                                             : (offsety == Int32.MinValue ? (targetHeight - newHeight) : offsety);
                         bmPhoto           = new Bitmap(targetWidth, targetHeight);
                         bmPhoto.SetResolution(72, 72);
@@ -870,8 +870,7 @@ namespace SST
                     propinfo.SetValue(obj, ival, null);
                     break;
                 case "color":
-                    Color clr         = Color.FromName(val);
-                    propinfo.SetValue(obj, clr, null);
+                    propinfo.SetValue(obj, Color.FromName(val), null);
                     break;
                 default:
                     System.Windows.Forms.MessageBox.Show("SetProperty["+key+"] failed; unknown propertytype: " + propinfo.PropertyType.Name.ToLower());
@@ -898,8 +897,7 @@ namespace SST
                         return null;
                     try
                     {
-                        Color clr = GetColor(value.ToString());
-                        return clr;
+                        return GetColor(value.ToString());
                     }
                     catch
                     {
